@@ -3,6 +3,17 @@ using Microsoft.Xna.Framework.Graphics;
 namespace NorroFen
 {
     /// <summary>
+    /// Background colour of a level: the background texture and the particle colour set.
+    /// </summary>
+    public enum BKGCOLOR
+    {
+        BkgPink,
+        BkgRed,
+        BkgGreen,
+        BkgBlue
+    }
+
+    /// <summary>
     /// A struct, so assigning or passing it copies every field; changing a copy taken from a
     /// collection leaves the stored level unchanged.
     /// </summary>

@@ -680,6 +680,16 @@ namespace NorroFen
                 }
             }
         }
+    /// <summary>
+    /// One call per Highscore field, in MarshalThrough order; WriteMarshal writes the field and
+    /// ReadMarshal fills it.
+    /// </summary>
+    public interface Marshal
+        {
+        void Marshal(string name, ref DateTime date);
+        void Marshal(string name, ref string txt);
+        void Marshal(string name, ref long val);
+        }
     public class WriteMarshal : Marshal
         {
         BinaryWriter writer;
@@ -784,6 +794,8 @@ namespace NorroFen
             m.Marshal("Note", ref Note);
             }
         }
+
+    public delegate void HighscoreEventHandler(object sender, HighscoreEventArgs e);
 
     public class HighscoreEventArgs : EventArgs
         {

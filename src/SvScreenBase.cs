@@ -39,7 +39,7 @@ namespace NorroFen
         protected ContentManager content;
         public SpriteFont menuFont;
         protected SpriteFont controllerFont;
-        protected Rectangle aj;
+        protected Rectangle bkgRectangle;
         protected Boolean   btGamePaused;
 
 
@@ -61,7 +61,7 @@ namespace NorroFen
                 controllerFont = content.Load<SpriteFont>("Fonts/xboxControllerSpriteFont");
             }
 
-            aj = screenSize;
+            bkgRectangle = screenSize;
             btGamePaused = false;
         }     
 
@@ -97,7 +97,7 @@ namespace NorroFen
         /// </summary>
         public virtual void DrawGameHelpText(SpriteBatch spriteBatch, String helpText, Color colorText, float X, float Y)
         {
-            Vector2 textPosition = new Vector2(X, aj.Height - Y);
+            Vector2 textPosition = new Vector2(X, bkgRectangle.Height - Y);
 
             DrawControlText(spriteBatch, textPosition, helpText, colorText);
         }
