@@ -33,7 +33,7 @@ namespace NorroFen
         {
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
-            new SvScreenManager(this, Content, GraphicsDevice.Viewport.Bounds);
+            SvScreenManager.Instance = new SvScreenManager(this, Content, GraphicsDevice.Viewport.Bounds);
 
             SvScores.highScores = new SvHighScores();
             SvScores.highScores.OpenHighScores(this);

@@ -38,8 +38,6 @@ namespace NorroFen
             // The largest margin the Screen Area page allows, a tenth of the screen width.
             titleSafeArea.X = screenSize.Width / 10;
             CalculateTitleSafeAreaHeightFromWidth();
-
-            Instance = this;
         }
 
         /// <summary>
