@@ -363,10 +363,9 @@ namespace NorroFen
         {
             if (vibrateMilliSecTimeLow > 0)
             {
-                // The motor stops once time goes below zero. At exactly zero it keeps its level,
-                // because this block no longer runs.
+                // The motor stops once its time is used up.
                 vibrateMilliSecTimeLow -= gameTime.ElapsedGameTime.Milliseconds;
-                if (vibrateMilliSecTimeLow < 0)
+                if (vibrateMilliSecTimeLow <= 0)
                 {
                     vibrateLowFreqMotor = 0.0f;
                     vibrateMilliSecTimeLow = 0;
@@ -386,7 +385,7 @@ namespace NorroFen
             if (vibrateMilliSecTimeHigh > 0)
             {
                 vibrateMilliSecTimeHigh -= gameTime.ElapsedGameTime.Milliseconds;
-                if (vibrateMilliSecTimeHigh < 0)
+                if (vibrateMilliSecTimeHigh <= 0)
                 {
                     vibrateHighFreqMotor = 0.0f;
                     vibrateMilliSecTimeHigh = 0;

@@ -123,6 +123,12 @@ namespace NorroFen.Tests
             Assert.InRange(Pad.LeftMotor, 0.1f, 0.2f);
             game.Seconds(3);
             Assert.Equal(0f, Pad.LeftMotor);
+
+            // A time that frames use up exactly ends as well.
+            NorroFenInput.SetVibration(0.4f, 0.6f, 480, false);
+            game.Seconds(1);
+            Assert.Equal(0f, Pad.LeftMotor);
+            Assert.Equal(0f, Pad.RightMotor);
             game.Close();
         }
 
