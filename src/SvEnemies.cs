@@ -108,8 +108,8 @@ namespace NorroFen
 
             foreach (SvEnemy enemy in enemies)
             {
-                // playerDamage is passed by ref and never reset, so it builds up over the frame
-                // and each later check sees the running total.
+                // playerDamage is passed by ref; an enemy that hits sets it, and it is cleared once
+                // taken, so each hit counts once.
                 enemyScore = enemy.Update(gameTime, viewRect, player, ref playerDamage, enemies.Count());
                 if (SvLevels.showLevelComplete == 0)
                 {
@@ -132,14 +132,14 @@ namespace NorroFen
                         {
                             return 1;
                         }
-                        // Vibration fires at most once per frame, and only when the total damage
-                        // is above 9.
+                        // Vibration fires at most once per frame, and only for a hit above 9.
                         if (playerDamage > 9 && !reportVibration)
                         {
                             reportVibration = true;
                             NorroFenInput.SetVibration(0, 0.5f, 500, true);
                         }
                         player.PlayerAnimateDamage(playerDamage);
+                        playerDamage = 0;
                     }
                     // Only an enemy not scored by its own update is checked against power-ups, so
                     // a kill is not scored twice.
@@ -203,6 +203,7 @@ namespace NorroFen
                             NorroFenInput.SetVibration(0, 0.5f, 500, true);
                         }
                         player.PlayerAnimateDamage(playerDamage);
+                        playerDamage = 0;
                     }
                     if (enemyScore == 0)
                     {

@@ -97,10 +97,12 @@ namespace NorroFen.Tests
         {
             TestGame game = TestGame.StartAtMenu();
             SvScreenLevelX level = game.StartLevel();
-            EnemyOnPlayer(game, level);
+            SvEnemy enemy = EnemyOnPlayer(game, level);
             long hp = SvScores.playerHealthPoints;
-            game.Frames(2);
-            Assert.True(SvScores.playerHealthPoints < hp);
+            game.Frames(1);
+            // One hit takes that enemy's damage once, whatever follows it in the list.
+            Assert.Equal(TestGame.Field<long>(enemy, "enemyDamageMax"), hp - SvScores.playerHealthPoints);
+            game.Frames(1);
             Assert.Equal(0.5f, Pad.RightMotor, 1);
             game.Seconds(1);
             Assert.Equal(0f, Pad.RightMotor);
