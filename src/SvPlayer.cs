@@ -160,15 +160,18 @@ namespace NorroFen
 		// Input Y is negated to match screen Y, which grows downward.
 		playerAcc.Y = playerAcc.Y * -MAXSPEED;
 		
-		// Speed moves toward the target by 0.08 per ms, e.g. 1.28 in a 16 ms frame. While the
-		// level-complete screen shows, only the friction branch runs.
+		// Speed moves toward the target by 0.08 per ms, e.g. 1.28 in a 16 ms frame; with no input
+		// it stops on zero rather than stepping past it. While the level-complete screen shows,
+		// only the friction branch runs.
 		if (playerAcc.X > playerSpeed.X && SvLevels.showLevelComplete == 0)
 		{
 			playerSpeed.X += SPEEDRESPONSE * gameTime.ElapsedGameTime.Milliseconds;
+			if (playerAcc.X == 0 && playerSpeed.X > 0) playerSpeed.X = 0;
 		}
 		else if (playerAcc.X < playerSpeed.X && SvLevels.showLevelComplete == 0)
 		{
 			playerSpeed.X -= SPEEDRESPONSE * gameTime.ElapsedGameTime.Milliseconds;
+			if (playerAcc.X == 0 && playerSpeed.X < 0) playerSpeed.X = 0;
 		}
 		else
 		{	
@@ -187,10 +190,12 @@ namespace NorroFen
 		if (playerAcc.Y > playerSpeed.Y && SvLevels.showLevelComplete == 0)
 		{
 			playerSpeed.Y += SPEEDRESPONSE * gameTime.ElapsedGameTime.Milliseconds;
+			if (playerAcc.Y == 0 && playerSpeed.Y > 0) playerSpeed.Y = 0;
 		}
 		else if (playerAcc.Y < playerSpeed.Y && SvLevels.showLevelComplete == 0)
 		{
 			playerSpeed.Y -= SPEEDRESPONSE * gameTime.ElapsedGameTime.Milliseconds;
+			if (playerAcc.Y == 0 && playerSpeed.Y < 0) playerSpeed.Y = 0;
 		}
 		else
 		{	

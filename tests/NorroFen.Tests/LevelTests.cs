@@ -63,6 +63,10 @@ namespace NorroFen.Tests
             game.Hold(0, 30, new Vector2(1, 0));
             Assert.True(player.playerBkgPos.X > start.X + 20);
             Assert.Equal(start.Y, player.playerBkgPos.Y);
+            // Let go, the cell comes to rest and back to its idle state.
+            game.Frames(60);
+            Assert.Equal(Vector2.Zero, TestGame.Field<Vector2>(player, "playerSpeed"));
+            Assert.Equal(0, player.playerAnimateState);
 
             SvEnemy enemy = EnemyOnPlayer(game, level);
             SvScores.playerHealthPoints = SvScores.MAX_HP / 2;
