@@ -244,6 +244,9 @@ namespace NorroFen
                         break;
                 }
 
+                // A shorter list moves a selection past its end onto its last entry.
+                if (selectedEntry >= MenuEntriesText.Count) selectedEntry = MenuEntriesText.Count - 1;
+                if (nextEntry >= MenuEntriesText.Count) nextEntry = MenuEntriesText.Count - 1;
             }
         }
 

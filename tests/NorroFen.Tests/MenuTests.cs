@@ -44,6 +44,15 @@ namespace NorroFen.Tests
             game.Select("Sign In");
             Assert.Equal("Tester", SvPlayerStatus.GetSignedInGamerTag());
             Assert.Equal(new[] { "Start Game", "Unlock Full Game", "Highscore Local", "Controls", "Screen Area", "Credits", "Exit" }, TestGame.MenuEntries);
+
+            // On the last entry, a shorter list comes with the full game.
+            game.Press(Buttons.DPadUp);
+            game.Press(Buttons.DPadUp);
+            Assert.Equal(6, TestGame.Field<int>(TestGame.Menu, "selectedEntry"));
+            Guide.IsTrialMode = false;
+            game.Frames(2);
+            Assert.Equal(6, TestGame.MenuEntries.Count);
+            Assert.Equal("Exit", TestGame.MenuEntries[TestGame.Field<int>(TestGame.Menu, "selectedEntry")]);
             game.Close();
         }
 
