@@ -95,12 +95,10 @@ namespace NorroFen
                     try
                     {                   
                         // write tot HD                        
-                        using (FileStream stream = (FileStream)GetContainer().OpenFile(name, FileMode.OpenOrCreate))
+                        using (FileStream stream = (FileStream)GetContainer().OpenFile(name, FileMode.Create))
                         {
                             // write Memoryfile tot output file
                             stream.Write(wrStream.GetBuffer(), 0, (int)wrStream.Length);
-                            // OpenOrCreate does not truncate. A shorter save than the existing
-                            // file leaves old trailing bytes behind.
                             stream.Close();
                         }
                     }

@@ -81,6 +81,11 @@ namespace NorroFen.Tests
             Assert.Equal(555, score.Score);
             Assert.Equal(2, score.Statistic);
             Assert.Equal("Guest", score.Gamertag);
+
+            // A shorter list leaves nothing of the longer one behind it in the file.
+            SvScores.highScores.ClearHighScores();
+            SvScores.highScores.ForceSaveHighScore();
+            again.FramesUntil(() => new FileInfo(list).Length == 17);
             again.Close();
         }
 
