@@ -660,6 +660,9 @@ namespace NorroFen
                 {
                     s.MarshalThrough(marshal);
                 }
+                // Written here, so a device that refuses it fails this save and the worker tries
+                // it again.
+                context.WriteMemoryFileToDevice();
             }
 
 

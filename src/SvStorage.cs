@@ -102,9 +102,12 @@ namespace NorroFen
                             stream.Close();
                         }
                     }
-                    catch
+                    finally
                     {
-                        // ignore file save problems test 
+                        // Written or failed, the buffer is not written again when the context
+                        // closes; a failure goes on to the caller's action, which the worker retries.
+                        writer.Close();
+                        writer = null;
                     } 
                 }
             }

@@ -82,6 +82,16 @@ namespace NorroFen.Tests
             Assert.Equal(2, score.Statistic);
             Assert.Equal("Guest", score.Gamertag);
 
+            // A save that the device refuses is made again once the device takes it.
+            File.Delete(list);
+            Directory.CreateDirectory(list);
+            SvScores.highScores.ForceSaveHighScore();
+            System.Collections.IList mainActions = TestGame.Field<System.Collections.IList>(SvScores.highScores, "mainActions");
+            for (int i = 0; i < 200 && mainActions.Count == 0; i++) System.Threading.Thread.Sleep(10);
+            System.Threading.Thread.Sleep(200);
+            Directory.Delete(list);
+            again.FramesUntil(() => File.Exists(list) && new FileInfo(list).Length > 21);
+
             // A shorter list leaves nothing of the longer one behind it in the file.
             SvScores.highScores.ClearHighScores();
             SvScores.highScores.ForceSaveHighScore();
