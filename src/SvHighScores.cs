@@ -68,8 +68,11 @@ namespace NorroFen
         /// </summary>
         public void ClearHighScores()
             {
-            highscores.Clear();
-            gametypes.Clear();
+            lock (highscores)
+                {
+                highscores.Clear();
+                gametypes.Clear();
+                }
             }
 
         public void Update(GameTime gameTime)
@@ -654,11 +657,14 @@ namespace NorroFen
                 // LoadFromStorage.
                 writer.Write(1); //Version
                 writer.Write(GameInstance.GetType().Name);
-                writer.Write(highscores.Count);
-                WriteMarshal marshal = new WriteMarshal(writer);
-                foreach (Highscore s in highscores)
+                lock (highscores)
                 {
-                    s.MarshalThrough(marshal);
+                    writer.Write(highscores.Count);
+                    WriteMarshal marshal = new WriteMarshal(writer);
+                    foreach (Highscore s in highscores)
+                    {
+                        s.MarshalThrough(marshal);
+                    }
                 }
                 // Written here, so a device that refuses it fails this save and the worker tries
                 // it again.

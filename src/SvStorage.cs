@@ -323,8 +323,12 @@ namespace NorroFen
                 {
                     // Actions are taken FIFO. One that enqueues more actions is run in the same
                     // loop.
-                    Action act = mainActions[0];
-                    mainActions.RemoveAt(0);
+                    Action act;
+                    lock (mainActions)
+                    {
+                        act = mainActions[0];
+                        mainActions.RemoveAt(0);
+                    }
                     act();
                 }
 
@@ -431,8 +435,10 @@ namespace NorroFen
                                 // The first failure is marked and put back at the front so it runs
                                 // first after reconnecting.
                                 failingThreadAction = act;
-                                // This insert is not under the threadActions lock.
-                                threadActions.Insert(0, act);
+                                lock (threadActions)
+                                {
+                                    threadActions.Insert(0, act);
+                                }
                             }
                         }
 
