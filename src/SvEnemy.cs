@@ -255,10 +255,9 @@ public class SvEnemy
                 // result may leave the play field until the next Update wraps it.
                 enemyBkgPos.X += SvLevels.bac20Positions[indexDubicated * 2 + 0] * 1.5f;
                 enemyBkgPos.Y += SvLevels.bac20Positions[indexDubicated * 2 + 1] * 1.5f;
-                // Next(10)/10 gives 0.0 to 0.9, so this adds between -5.0 and -4.1 to each axis,
-                // not a centred spread.
-                enemySpeed.X += SvRandom.random.Next(10) / 10.0f - 5.0f;
-                enemySpeed.Y += SvRandom.random.Next(10) / 10.0f - 5.0f;
+                // Next(100)/10 gives 0.0 to 9.9, so this adds between -5.0 and +4.9 to each axis.
+                enemySpeed.X += SvRandom.random.Next(100) / 10.0f - 5.0f;
+                enemySpeed.Y += SvRandom.random.Next(100) / 10.0f - 5.0f;
                 break;
         }
     }
