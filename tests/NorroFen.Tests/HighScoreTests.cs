@@ -86,13 +86,15 @@ namespace NorroFen.Tests
             File.Delete(list);
             Directory.CreateDirectory(list);
             SvScores.highScores.ForceSaveHighScore();
+            // The storage thread has tried once when it hands work back to the game's thread.
             System.Collections.IList mainActions = TestGame.Field<System.Collections.IList>(SvScores.highScores, "mainActions");
             for (int i = 0; i < 200 && mainActions.Count == 0; i++) System.Threading.Thread.Sleep(10);
             System.Threading.Thread.Sleep(200);
             Directory.Delete(list);
             again.FramesUntil(() => File.Exists(list) && new FileInfo(list).Length > 21);
 
-            // A shorter list leaves nothing of the longer one behind it in the file.
+            // A shorter list leaves nothing of the longer one behind it in the file: 17 bytes is the
+            // header of an empty list.
             SvScores.highScores.ClearHighScores();
             SvScores.highScores.ForceSaveHighScore();
             again.FramesUntil(() => new FileInfo(list).Length == 17);
