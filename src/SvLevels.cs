@@ -109,14 +109,14 @@ namespace NorroFen
         public static BKGCOLOR GetNextLevelColor()
         {
             // Looks one level ahead without changing levelNumber, clamped to the last entry.
-            long savedLevel = levelNumber + 1;
-                if (savedLevel > level.Count())
+            long nextLevel = levelNumber + 1;
+                if (nextLevel > level.Count())
                 {
                     return level[level.Count() - 1].levelColor;
                 }
                 else
                 {
-                    return level[savedLevel - 1].levelColor;
+                    return level[nextLevel - 1].levelColor;
                 }
         }
         /// <summary>

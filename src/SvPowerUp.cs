@@ -39,7 +39,7 @@ namespace NorroFen
         /// game time instead of from an earlier level.
         /// </summary>
         static bool initGameTime = false;
-        static long lastNewEnemyTime;
+        static long lastNewPowerUpTime;
 
         int powerupType = 0;
 
@@ -78,13 +78,13 @@ namespace NorroFen
             // init game time
             if (initGameTime == true)
             {
-                lastNewEnemyTime = gameTime.TotalGameTime.Ticks;
+                lastNewPowerUpTime = gameTime.TotalGameTime.Ticks;
                 initGameTime = false;
             }
             // check new power-up
-            if (gameTime.TotalGameTime.Ticks - lastNewEnemyTime > 10000000.0f * SvLevels.levelData.pwrupSpeed)
+            if (gameTime.TotalGameTime.Ticks - lastNewPowerUpTime > 10000000.0f * SvLevels.levelData.pwrupSpeed)
             {
-                lastNewEnemyTime = gameTime.TotalGameTime.Ticks;
+                lastNewPowerUpTime = gameTime.TotalGameTime.Ticks;
                 return true;
             }
             return false;
@@ -98,27 +98,27 @@ namespace NorroFen
         /// </summary>
         public SvPowerUp()
         {
-            IList<int> powerLStart = new List<int>();
+            IList<int> spawnList = new List<int>();
             if (SvLevels.levelData.pwrupHp1Count > 0)
             {
-                powerLStart.Add(0);
+                spawnList.Add(0);
             }
             if (SvLevels.levelData.pwrupHp2Count > 0)
             {
-                powerLStart.Add(1);
+                spawnList.Add(1);
             }
             if (SvLevels.levelData.pwrupShieldCount > 0)
             {
-                powerLStart.Add(2);
+                spawnList.Add(2);
             }
             if (SvLevels.levelData.pwrupAttackCount > 0)
             {
-                powerLStart.Add(3);
+                spawnList.Add(3);
             }
 
-            if (powerLStart.Count > 0)
+            if (spawnList.Count > 0)
             {
-                int newPowerupType = powerLStart[SvRandom.random.Next(powerLStart.Count)];
+                int newPowerupType = spawnList[SvRandom.random.Next(spawnList.Count)];
                 switch (newPowerupType)
                 {
                     case 0: SvLevels.levelData.pwrupHp1Count--; break;

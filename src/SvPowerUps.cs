@@ -20,11 +20,11 @@ namespace NorroFen
         static List<SvPowerUp> powerups = new List<SvPowerUp>();
 
 
-        public void LoadContent(ContentManager content, ref Rectangle bkgTexture)
+        public void LoadContent(ContentManager content, ref Rectangle playRect)
         {
-            _playRect = bkgTexture;
+            _playRect = playRect;
 
-            SvPowerUp.LoadContent(content, ref bkgTexture);
+            SvPowerUp.LoadContent(content, ref playRect);
 
             // Clears any pickups left from a previous load.
             powerups.Clear();
