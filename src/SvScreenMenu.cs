@@ -83,13 +83,6 @@ namespace NorroFen
         private long userLevel;
 
 
-
-        protected static readonly string ct_PwrUpAttack = ".";
-        protected static readonly string ct_PwrUpShield = "/";
-        protected static readonly string ct_PwrUpHp1 = "0";
-        protected static readonly string ct_PwrUpHp2 = "1";
-
-
         public override void LoadContent(ContentManager Content, Rectangle ScreenSize)
         {
             base.LoadContent(Content, ScreenSize);
