@@ -521,17 +521,12 @@ namespace NorroFen
             spriteBatch.Draw(bactoTexture, new Rectangle((bkgRectangle.Width - (int)(bactoTexture.Width * 0.3f)) / 2 + 100, -20 + SvScreenManager.Instance.titleSafeArea.Y, (int)(bactoTexture.Width * 0.3f), (int)(bactoTexture.Height * 0.3f)), Color.White);
                         
 
-
-            Vector2 screenSize = new Vector2(bkgRectangle.Width, bkgRectangle.Height);
-            Rectangle menuButtonRectangle = new Rectangle((int)(screenSize.X * 0.1f), (int)(screenSize.Y * 0.3f), buttonTexture.Width, (int)(buttonTexture.Height * 0.6f));
-            Vector2 menuTextPosition = new Vector2(0, menuButtonRectangle.Y + menuFont.LineSpacing);
-
             // The scroll animation advances here in Draw rather than in Update, at 1/500 per
             // millisecond. One step therefore takes about 500 ms, roughly 30 frames at 16 ms each.
             // Update ignores further up, down and select presses until animSelected is back to 0.
             if (animSelected > 0)
             {
-                animSelected += (float)(gameTime.ElapsedGameTime.Milliseconds) / (500f);
+                animSelected += gameTime.ElapsedGameTime.Milliseconds / 500f;
                 if (animSelected >= 1)
                 {
                     animSelected = 0;
@@ -543,7 +538,7 @@ namespace NorroFen
             }
             else if (animSelected < 0)
             {
-                animSelected -= (float)(gameTime.ElapsedGameTime.Milliseconds) / (500f);
+                animSelected -= gameTime.ElapsedGameTime.Milliseconds / 500f;
                 if (animSelected <= -1)
                 {
                     animSelected = 0;
@@ -691,13 +686,12 @@ namespace NorroFen
         public void DrawMenu(GameTime gameTime, SpriteBatch spriteBatch, int showIndex, float menuLine)
         {
             float scale = 1.0f;
-            Vector2 screenSize = new Vector2(bkgRectangle.Width, bkgRectangle.Height);
             Rectangle menuButtonRectangle = new Rectangle(0, bkgRectangle.Height / 2, buttonTexture.Width, buttonTexture.Height);
 
             // Entries shrink by 0.125 per line away from the centre: line 0 gets a scale of 0.75,
             // line ±1 gets 0.625, and line ±2 gets 0.5. Fractional lines during scrolling give
             // in-between sizes.
-            scale = 0.75f - (float)(Math.Abs(menuLine) * 0.25f) / 2f;
+            scale = 0.75f - Math.Abs(menuLine) * 0.25f / 2f;
 
             menuButtonRectangle.Width = (int)(menuButtonRectangle.Width * scale);
             menuButtonRectangle.Height = (int)(menuButtonRectangle.Height * scale);
@@ -733,7 +727,7 @@ namespace NorroFen
                 // while info panels are shown.
                 if (ShowInfo == MainMenuShowExtra.Empty)
                 {
-                    timePulateSelectedMenu += (float)(gameTime.ElapsedGameTime.Milliseconds);
+                    timePulateSelectedMenu += gameTime.ElapsedGameTime.Milliseconds;
                 }
 
                 // a ranges from 0 to 2, so the selected entry grows by up to 0.1 in scale. Only
@@ -745,7 +739,7 @@ namespace NorroFen
                 scale = scale + a * 0.05f; //Scale is increasing on selected menu
 
                 menuTextColor = Color.DarkGoldenrod;
-                menuTextColor = new Color((int)menuTextColor.R, (int)(menuTextColor.G * brightltColor), (int)menuTextColor.B, (int)255);
+                menuTextColor = new Color(menuTextColor.R, (int)(menuTextColor.G * brightltColor), menuTextColor.B, 255);
             }
 
 
@@ -756,7 +750,7 @@ namespace NorroFen
             // This centres the text on the button using the measured width multiplied by the same
             // scale the text is drawn with. The origin at half the line height centres it
             // vertically around the computed Y.
-            menuTextPositionStart.X = (float)(menuButtonRectangle.X + (menuButtonRectangle.Width / 2f - deltaTextKorrektion.X / 2 * scale));
+            menuTextPositionStart.X = menuButtonRectangle.X + (menuButtonRectangle.Width / 2f - deltaTextKorrektion.X / 2 * scale);
             spriteBatch.DrawString(menuFont, MenuEntriesText[showIndex], menuTextPositionStart, menuTextColor, 0.0f, menuOrigo, scale, SpriteEffects.None, 0f);
         }
 
