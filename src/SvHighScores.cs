@@ -260,7 +260,6 @@ namespace NorroFen
                 }
             AddActionToQueue(delegate
                 {
-                    Action followup = null;
                     // Load on the background thread
                     LoadFromStorage();
                 // Inform the main thread of the result
@@ -271,21 +270,17 @@ namespace NorroFen
                         // overlapping loads report once.
                         if (loadingCount == 0)
                             {
-                            if(followup == null)
+                            AddActionToQueue(delegate
                                 {
-                                followup = delegate
+                                if (LoadComplete != null)
                                     {
-                                    if (LoadComplete != null)
-                                        {
-                                        LoadComplete(this, EventArgs.Empty);
-                                        }
-                                    // Set on the main thread, after the LoadComplete handlers have
-                                    // run.
-                                    HasLoaded = true;
-                                    network.storageHasLoaded = true;
-                                    };
-                                }
-                            AddActionToQueue(followup, mainActions);
+                                    LoadComplete(this, EventArgs.Empty);
+                                    }
+                                // Set on the main thread, after the LoadComplete handlers have
+                                // run.
+                                HasLoaded = true;
+                                network.storageHasLoaded = true;
+                                }, mainActions);
                             }
                         }
                 }, threadActions);
@@ -315,24 +310,19 @@ namespace NorroFen
                 }
             AddActionToQueue(delegate
             {
-                Action followup = null;
                 SaveToStorage();
                 lock (this)
                     {
                     --savingCount;
                     if (savingCount == 0)
                         {
-                        if (followup == null)
-                            {
-                            followup = delegate
+                        AddActionToQueue(delegate
                             {
                                 if (SaveComplete != null)
                                     {
                                     SaveComplete(this, EventArgs.Empty);
                                     }
-                            };
-                            }
-                        AddActionToQueue(followup, mainActions);
+                            }, mainActions);
                         }
                     }
             }, threadActions);

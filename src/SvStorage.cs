@@ -474,7 +474,6 @@ namespace NorroFen
         protected void CheckWorkerThreadActions()
         {
             // call this from main thread mandatory
-            Action act = null;
 
             // Must run on the main thread because it may show the Guide selector.
             if (storageDevice == null || !storageDevice.IsConnected)
@@ -483,14 +482,10 @@ namespace NorroFen
                 if (refusedStorageDevice == false)
                 {
                     // go back and gain StorageDevice
-                    if (act == null)
+                    AddActionToQueue(delegate
                     {
-                        act = delegate
-                        {
-                            StartGettingStorageDevice();
-                        };
-                    }
-                    AddActionToQueue(act, mainActions);
+                        StartGettingStorageDevice();
+                    }, mainActions);
                 }
             }
             else
@@ -583,11 +578,8 @@ namespace NorroFen
             {
                 // go back to the main thread check
                 // and launch the worker thread afterwards
-                Action actCheckDevice = null;
-                if (actCheckDevice == null)
-                    actCheckDevice = delegate { CheckWorkerThreadActions(); };
                 // The check runs on a later Update, which then wakes the worker.
-                AddActionToQueue(actCheckDevice, mainActions);
+                AddActionToQueue(delegate { CheckWorkerThreadActions(); }, mainActions);
             }
             // notes that the user didn't want to give us a storage device
             else
