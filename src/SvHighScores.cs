@@ -98,7 +98,7 @@ namespace NorroFen
 
             try
                 {
-                using (FileStream file = (FileStream)storageContext.GetContainer().OpenFile("TitleSafeArea4", FileMode.OpenOrCreate))
+                using (Stream file = storageContext.GetContainer().OpenFile("TitleSafeArea4", FileMode.OpenOrCreate))
                     {
                     BinaryReader reader = new BinaryReader(file);
                     try
@@ -136,7 +136,7 @@ namespace NorroFen
                 {
                 // OpenOrCreate doesn't truncate. The four bytes written at the start are all that
                 // GetTitlesafeArea reads back.
-                using (FileStream file = (FileStream)storageContext.GetContainer().OpenFile("TitleSafeArea4", FileMode.OpenOrCreate))
+                using (Stream file = storageContext.GetContainer().OpenFile("TitleSafeArea4", FileMode.OpenOrCreate))
                     {
                     BinaryWriter writer = new BinaryWriter(file);
 

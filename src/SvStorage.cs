@@ -95,7 +95,7 @@ namespace NorroFen
                     try
                     {                   
                         // write tot HD                        
-                        using (FileStream stream = (FileStream)GetContainer().OpenFile(name, FileMode.Create))
+                        using (Stream stream = GetContainer().OpenFile(name, FileMode.Create))
                         {
                             // write Memoryfile tot output file
                             stream.Write(wrStream.GetBuffer(), 0, (int)wrStream.Length);
@@ -151,7 +151,7 @@ namespace NorroFen
                     {
                         // reading file
                         MemoryStream rdStream;
-                        using (FileStream stream = (FileStream)GetContainer().OpenFile(name, FileMode.Open))
+                        using (Stream stream = GetContainer().OpenFile(name, FileMode.Open))
                         {
                             byte[] bRead = new byte[stream.Length];
                             // A single Read may return fewer bytes than requested; the return
@@ -161,11 +161,10 @@ namespace NorroFen
                         }
                         reader = new BinaryReader(rdStream);
                     }                    
-                    catch (FileNotFoundException fnfe)
+                    catch (FileNotFoundException)
                     {
                         // A missing file is treated as empty rather than as an error, so the first
                         // run reads zero bytes.
-                        System.GC.KeepAlive(fnfe);
                         // creat empty reader
                         reader = new BinaryReader(new MemoryStream(new byte[0]));
                     }
