@@ -123,7 +123,6 @@ namespace NorroFen
 
             long HitTexture,index=0;
 
-            index = 0;
             // Splits the value greedily into pop-up images of 50, 30, 25, 20, 15 and 10; for
             // example 85 gives 50, 30, then 10 for the remaining 5. Any remainder under 15 takes a
             // 10 image and ends the loop, and zero or negative input adds no pop-up.
@@ -184,22 +183,21 @@ namespace NorroFen
         /// </summary>
         public static void AddPowerUp(Vector2 startBkgPos, long PowerUp)
         {
-            long Power = PowerUp;
             // Codes 1 and 2 heal; codes 3 and 4 add a shield or an attack, capped at 6, and turn
             // into a 200 HP heal when already at the cap. Any other code does nothing.
-            if (Power == 1)
+            if (PowerUp == 1)
             {
                 AddHealthPoints(1000);
 
                 NorroFenPlayList.PlaySoundEffektPlayList("powerup_hp");
             }
-            else if (Power == 2)
+            else if (PowerUp == 2)
             {
                 AddHealthPoints(500);
 
                 NorroFenPlayList.PlaySoundEffektPlayList("powerup_hp");
             }
-            else if (Power == 3)
+            else if (PowerUp == 3)
             {
                 if (playerShields < 6)
                 {
@@ -214,7 +212,7 @@ namespace NorroFen
                     NorroFenPlayList.PlaySoundEffektPlayList("powerup_hp");
                 }
             }
-            else if (Power == 4)
+            else if (PowerUp == 4)
             {
                 if (playerAntiparicals < 6)
                 {
@@ -324,7 +322,7 @@ namespace NorroFen
 
             long borderHP1 = MAX_HP;
             long borderHP2 = MAX_HP/2;
-            float playerHP = (float)playerHealthPoints/(float)MAX_HP;
+            float playerHP = (float)playerHealthPoints/MAX_HP;
 
             // The bar keeps a 45-pixel minimum under the holder and scales the rest; at 5000 of
             // 10000 HP that gives 45 + 255 * 0.5 = 172 pixels.
@@ -343,7 +341,7 @@ namespace NorroFen
                     // Between half and full health, the factor runs from 0 at full HP to 1 at
                     // half; for example 7500 HP gives 0.5. The green layer fades out as the red
                     // layer fades in.
-                    float factor = (float)((float)(borderHP1 - borderHP2) - ((float)playerHealthPoints - borderHP2)) / (float)((float)(borderHP1 - borderHP2));
+                    float factor = ((borderHP1 - borderHP2) - ((float)playerHealthPoints - borderHP2)) / (float)(borderHP1 - borderHP2);
                     if (factor < 0)
                         factor = 0;
 
@@ -357,10 +355,10 @@ namespace NorroFen
                     colorWhite.G = (Byte)(255 - B);
                     colorWhite.B = (Byte)(255 - B);
 
-                    colorBlack.A = (Byte)B;
-                    colorBlack.R = (Byte)B;
-                    colorBlack.G = (Byte)B;
-                    colorBlack.B = (Byte)B;
+                    colorBlack.A = B;
+                    colorBlack.R = B;
+                    colorBlack.G = B;
+                    colorBlack.B = B;
 
                     spriteBatch.Draw(hpGreenTexture, new Rectangle(hpBarRect.Left, hpBarRect.Top, colorWidth, hpBarRect.Height), colorWhite);
 
@@ -388,7 +386,7 @@ namespace NorroFen
             while (index < playerShields)
             {
                 spriteBatch.Draw(SvPowerUp.powerupTextureShield,
-                    new Rectangle(hpBarRect.Left + 20 + hpBarRect.Width + ((int)(index & 1)) * 5, hpBarRect.Y + 13 + (int)index * 10, 20, 20),
+                    new Rectangle(hpBarRect.Left + 20 + hpBarRect.Width + (index & 1) * 5, hpBarRect.Y + 13 + index * 10, 20, 20),
                     Color.White);
 
                 index++;
@@ -400,7 +398,7 @@ namespace NorroFen
             while (index < playerAntiparicals)
             {
                 spriteBatch.Draw(SvPowerUp.powerupTextureAttack,
-                    new Rectangle(hpBarRect.Left + 20 + hpBarRect.Width + 30 + ((int)(index & 1)) * 5, hpBarRect.Y + 13 + (int)index * 10, 20, 20),
+                    new Rectangle(hpBarRect.Left + 20 + hpBarRect.Width + 30 + (index & 1) * 5, hpBarRect.Y + 13 + index * 10, 20, 20),
                     Color.White);
 
                 index++;
@@ -416,7 +414,7 @@ namespace NorroFen
             while (index < playerLifes - 1)
             {
                 spriteBatch.Draw(SvPlayer.playerTexture[0],
-                    new Rectangle(hpBarRect.Left + 20 + hpBarRect.Width + 100 + ((int)(index & 1)) * 5, hpBarRect.Y + 13 + (int)index * 10, 20, 20),
+                    new Rectangle(hpBarRect.Left + 20 + hpBarRect.Width + 100 + (index & 1) * 5, hpBarRect.Y + 13 + index * 10, 20, 20),
                     Color.White);
 
                 index++;
