@@ -425,7 +425,7 @@ public class SvEnemy
                 enemyRotationAcc    = (SvRandom.random.Next(300, 400) / 50.0f);
                 // Enemies with hp above zero survive hits and lose hp over time instead; hp 0
                 // means one hit kills.
-                enemyHp             = (float)ENEMY_MAX_HP;
+                enemyHp             = ENEMY_MAX_HP;
                 enemyHpDecrease     = 0;
                 enemyTimeToLive     = 30000; // 30 seconds
                 break;
@@ -704,7 +704,7 @@ public class SvEnemy
             if (player.playerShieldUp > 0)
             {
                 // hit destroy sheild
-                if (NorroFenScreen.HitBoxValid(enemyBkgPos, (int)(enemySize * enemyHitRadiusAdjust * enemyHalfRect.Width), player.playerBkgPos, (int)(20)))
+                if (NorroFenScreen.HitBoxValid(enemyBkgPos, (int)(enemySize * enemyHitRadiusAdjust * enemyHalfRect.Width), player.playerBkgPos, 20))
                 {
                     if (enemyHp <= 0)
                     {
@@ -723,7 +723,7 @@ public class SvEnemy
             else
             {
                 // hit player damage
-                if (NorroFenScreen.HitBoxValid(enemyBkgPos, (int)(enemySize * enemyHitRadiusAdjust * enemyHalfRect.Width) - 10, player.playerBkgPos, (int)(0)))
+                if (NorroFenScreen.HitBoxValid(enemyBkgPos, (int)(enemySize * enemyHitRadiusAdjust * enemyHalfRect.Width) - 10, player.playerBkgPos, 0))
                 {
                     HitDamage = enemyDamage;
                     enemyDamage = 0;

@@ -117,7 +117,7 @@ namespace NorroFen
         {
             // Each damage point adds 4 draw frames of flashing. A total above 10 folds back under
             // 10, e.g. 3 damage from 0 gives 12, then 10 - 2 = 8.
-            playerColorEffectTime += (int)(hitDamage * 4);
+            playerColorEffectTime += hitDamage * 4;
             if (playerColorEffectTime > 10)
             {
                 playerColorEffectTime = 10 - (playerColorEffectTime % 10);
@@ -138,7 +138,7 @@ namespace NorroFen
 
                     // Pan is taken from the screen X set by the previous Draw: 0 at the view
                     // centre, -2 at the left edge.
-                    NorroFenPlayList.PlaySoundEffektPlayList( "player_attack", 1.0f, ((float)playerRect.X / (float)viewRect.Width - 0.5f ) *4.0f);
+                    NorroFenPlayList.PlaySoundEffektPlayList( "player_attack", 1.0f, ((float)playerRect.X / viewRect.Width - 0.5f ) *4.0f);
                     playerAttackHp -= ATTACK_HP_COST;
                 }
             }

@@ -158,7 +158,7 @@ namespace NorroFen
             // Starts at 5% size and grows to full in Update, so new pickups fade in.
             powerupSizeStart = 0.05f;
             powerupSizeEnd = 1.0f;
-            powerupBkgPos = new Vector2((float)SvRandom.random.Next(_playRect.Width), (float)SvRandom.random.Next(_playRect.Height));
+            powerupBkgPos = new Vector2(SvRandom.random.Next(_playRect.Width), SvRandom.random.Next(_playRect.Height));
             // Zero means no lifetime limit; only type 4 sets a lifetime.
             powerupTimeToLive = 0;
 
@@ -266,12 +266,12 @@ namespace NorroFen
                 if (player.playerAnimateState == 3)
                 {
                     if (NorroFenScreen.HitBoxValid(powerupBkgPos, 10, player.playerBkgPos, 30))
-                        return (long)(powerupType + 1);
+                        return powerupType + 1;
                 }
                 else
                 {
                     if (NorroFenScreen.HitBoxValid(powerupBkgPos, 10, player.playerBkgPos, 20))
-                        return (long)(powerupType + 1);
+                        return powerupType + 1;
                 }
             }
 
@@ -325,8 +325,8 @@ namespace NorroFen
             else if (viewRect.Y > _playRect.Height - halfHeight * 3 && powerupBkgPos.Y < halfHeight)     // to down
                 powerupRect.Y += _playRect.Height;
 
-            // The position is cast to int so sprites land on whole pixels.
-            spriteBatch.Draw(powerupTexture, new Vector2((int)powerupRect.X, (int)powerupRect.Y), null, Color.White, powerupRotation, new Vector2(powerupHalfRect.Width, powerupHalfRect.Height), powerupSize, SpriteEffects.None, 0f);
+            // The rectangle holds whole pixels, so sprites land on them.
+            spriteBatch.Draw(powerupTexture, new Vector2(powerupRect.X, powerupRect.Y), null, Color.White, powerupRotation, new Vector2(powerupHalfRect.Width, powerupHalfRect.Height), powerupSize, SpriteEffects.None, 0f);
         }
 
     }

@@ -326,10 +326,10 @@ namespace NorroFen
         /// </summary>
         Rectangle AdjustScreenToTexture(Rectangle screen)
         {
-            screen.X        = (int)(screen.X      * ((float)bkgTextureLevel.Width  / (float)playRect.Width));
-            screen.Width    = (int)(screen.Width  * ((float)bkgTextureLevel.Width  / (float)playRect.Width));
-            screen.Y        = (int)(screen.Y      * ((float)bkgTextureLevel.Height / (float)playRect.Height));
-            screen.Height   = (int)(screen.Height * ((float)bkgTextureLevel.Height / (float)playRect.Height));
+            screen.X        = (int)(screen.X      * ((float)bkgTextureLevel.Width  / playRect.Width));
+            screen.Width    = (int)(screen.Width  * ((float)bkgTextureLevel.Width  / playRect.Width));
+            screen.Y        = (int)(screen.Y      * ((float)bkgTextureLevel.Height / playRect.Height));
+            screen.Height   = (int)(screen.Height * ((float)bkgTextureLevel.Height / playRect.Height));
 
             return screen;
         }
