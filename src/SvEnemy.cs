@@ -108,10 +108,9 @@ public class SvEnemy
             initGameTime = false;
         }
 
-        // TotalGameTime.Ticks are 100 ns units, so 10000000 ticks is one second; bacSpeed is the
-        // spawn interval in seconds, e.g. bacSpeed 3 means a new enemy may come every 30000000
-        // ticks.
-        if (gameTime.TotalGameTime.Ticks - lastNewEnemyTime > SvLevels.levelData.bacSpeed * 10000000)
+        // bacSpeed is the spawn interval in seconds, e.g. bacSpeed 3 means a new enemy may come
+        // every 3 seconds.
+        if (gameTime.TotalGameTime.Ticks - lastNewEnemyTime > SvLevels.levelData.bacSpeed * TimeSpan.TicksPerSecond)
         {
             lastNewEnemyTime = gameTime.TotalGameTime.Ticks;
             return true;
@@ -138,10 +137,9 @@ public class SvEnemy
             spawnList.Add(5);
 
             
-        // Slow types (10, 11, 20) only join the spawn choices once 100000000 ticks, ten seconds,
-        // have passed since the last slow check, and that timer is reset whether or not a slow
-        // type is then picked.
-        if (gameTime.TotalGameTime.Ticks - lastSlowNewEnemyTime > 100000000)
+        // Slow types (10, 11, 20) only join the spawn choices once ten seconds have passed since
+        // the last slow check, and that timer is reset whether or not a slow type is then picked.
+        if (gameTime.TotalGameTime.Ticks - lastSlowNewEnemyTime > 10 * TimeSpan.TicksPerSecond)
         {
             // Splitting types 10 and 11 are only offered while no split group is active;
             // enemyGrowsMax counts down on every split and blocks a new group until it reaches

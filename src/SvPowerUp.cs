@@ -69,9 +69,8 @@ namespace NorroFen
 
 
         /// <summary>
-        /// Returns true at most once per spawn interval. Ticks are 100 ns, so 10,000,000 ticks is
-        /// one second and pwrupSpeed is the interval in seconds. LoadContent must run first so the
-        /// timer is reset.
+        /// Returns true at most once per spawn interval; pwrupSpeed is the interval in seconds.
+        /// LoadContent must run first so the timer is reset.
         /// </summary>
         static public bool PowerUpNewCheck(GameTime gameTime)
         {
@@ -82,7 +81,7 @@ namespace NorroFen
                 initGameTime = false;
             }
             // check new power-up
-            if (gameTime.TotalGameTime.Ticks - lastNewPowerUpTime > 10000000.0f * SvLevels.levelData.pwrupSpeed)
+            if (gameTime.TotalGameTime.Ticks - lastNewPowerUpTime > TimeSpan.TicksPerSecond * SvLevels.levelData.pwrupSpeed)
             {
                 lastNewPowerUpTime = gameTime.TotalGameTime.Ticks;
                 return true;

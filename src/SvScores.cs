@@ -498,7 +498,7 @@ namespace NorroFen
             {
                 StartTicks = gameTime.TotalGameTime.Ticks;
             }
-            else if (gameTime.TotalGameTime.Ticks - StartTicks > 300 * 100 * 1000)
+            else if (gameTime.TotalGameTime.Ticks - StartTicks > 3 * TimeSpan.TicksPerSecond)
             {
                 return true;
             }

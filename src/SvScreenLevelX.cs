@@ -200,16 +200,16 @@ namespace NorroFen
             }
 
 
-            // showLevelComplete is a countdown in ticks, where 10,000,000 ticks are one second. It
-            // starts at 100,000,000 (10 s) and stops counting at 10,000,000, so the last 1 s waits
-            // for A. A is only accepted after 5 s, once the value is at or below 50,000,000.
+            // showLevelComplete is a countdown in ticks. It starts at 10 s and stops counting at
+            // 1 s, so the last 1 s waits for A. A is only accepted after 5 s, once the value is at
+            // or below 5 s.
             if (SvLevels.showLevelComplete > 0)
             {
-                if (SvLevels.showLevelComplete > 10000000)
+                if (SvLevels.showLevelComplete > TimeSpan.TicksPerSecond)
                 {
                     SvLevels.showLevelComplete -= gameTime.ElapsedGameTime.Ticks;
                 }
-                if (SvLevels.showLevelComplete <= 50000000 && gameInput.btPressedButtonA())
+                if (SvLevels.showLevelComplete <= 5 * TimeSpan.TicksPerSecond && gameInput.btPressedButtonA())
                 {
                     SvLevels.showLevelComplete = 0;
                     NorroFenPlayList.PlaySoundEffektPlayList("button_select");
@@ -278,7 +278,7 @@ namespace NorroFen
                         NorroFenPlayList.PlaySoundEffektPlayList("gameover");
                         // A lost life that is not the last one reuses the level-complete countdown
                         // with restartLevel set, so the same level is played again.
-                        SvLevels.showLevelComplete = 100000000;
+                        SvLevels.showLevelComplete = 10 * TimeSpan.TicksPerSecond;
                         SvLevels.restartLevel = true;
                         SvLevels.extraLife = false;
                     }
@@ -292,7 +292,7 @@ namespace NorroFen
                         NorroFenPlayList.soundBackground.StopSound();
                         NorroFenPlayList.PlaySoundEffektPlayList("levelcomplete");
 
-                        SvLevels.showLevelComplete = 100000000;
+                        SvLevels.showLevelComplete = 10 * TimeSpan.TicksPerSecond;
                         SvLevels.restartLevel = false;
                         SvLevels.extraLife = false;
                         // Every fifth level gives a bonus life, but only while the player has
@@ -479,7 +479,7 @@ namespace NorroFen
                     Color.DarkGreen, 0, Vector2.Zero, scale,
                     SpriteEffects.None, 0.0f);
 
-                if (SvLevels.showLevelComplete <= 50000000)
+                if (SvLevels.showLevelComplete <= 5 * TimeSpan.TicksPerSecond)
                 {
                     DrawGameHelpText(spriteBatch, "Start Next Level ¤10" + SvScreenBase.ct_A, Color.CornflowerBlue, 500, 300);
                 }
