@@ -633,13 +633,13 @@ public class SvEnemy
                     if (enemyHpDecrease < 0)
                         enemyHpDecrease = 0;
                 }
-                else if (enemyHp < 2000.0f)
+                else if (enemyHp < ENEMY_MAX_HP)
                 {
                     // Hp regrows 0.05 per millisecond up to 2000, so from 100 to full takes 38
                     // seconds.
                     enemyHp += (float)(gameTime.ElapsedGameTime.TotalMilliseconds) * 0.05f;
-                    if (enemyHp > 2000.0f)
-                        enemyHp = 2000.0f;
+                    if (enemyHp > ENEMY_MAX_HP)
+                        enemyHp = ENEMY_MAX_HP;
                 }
                 
                 enemySize = 0.3f + (float)(Math.Cos(enemySizeTime) / 20.0);
