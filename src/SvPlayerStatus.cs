@@ -193,30 +193,30 @@ namespace NorroFen
             GamePadState gamePadState = GamePad.GetState(playerIndex);
             if (gamePadState.IsConnected)
             {
-                if (GamePad.GetState(playerIndex).IsButtonDown(Buttons.Start))
+                if (gamePadState.IsButtonDown(Buttons.Start))
                     return true;
 
-                if (GamePad.GetState(playerIndex).IsButtonDown(Buttons.Back))
+                if (gamePadState.IsButtonDown(Buttons.Back))
                     return true;
 
-                if (GamePad.GetState(playerIndex).IsButtonDown(Buttons.A))
+                if (gamePadState.IsButtonDown(Buttons.A))
                     return true;
 
-                if (GamePad.GetState(playerIndex).DPad.Down == ButtonState.Pressed)
+                if (gamePadState.DPad.Down == ButtonState.Pressed)
                     return true;
 
-                if (GamePad.GetState(playerIndex).DPad.Left == ButtonState.Pressed)
+                if (gamePadState.DPad.Left == ButtonState.Pressed)
                     return true;
 
-                if (GamePad.GetState(playerIndex).DPad.Right == ButtonState.Pressed)
+                if (gamePadState.DPad.Right == ButtonState.Pressed)
                     return true;
 
-                if (GamePad.GetState(playerIndex).DPad.Up == ButtonState.Pressed)
+                if (gamePadState.DPad.Up == ButtonState.Pressed)
                     return true;
 
                 // The 0.85 threshold ignores small stick drift so a resting pad does not take over
                 // the player index.
-                if (GamePad.GetState(playerIndex).ThumbSticks.Left.Length() > 0.85f)
+                if (gamePadState.ThumbSticks.Left.Length() > 0.85f)
                     return true;
             }            
 
